@@ -221,6 +221,18 @@ public class AgentDecision : Agent
         // Observation layout, 21 values: x, z and heading for self, friend, enemy_1 and enemy_2;
         // then match time; then health and ammunition, each ordered self, teammate, then the two
         // opponents. Headings use AngleRegular divided by pi, so they lie in (-1, 1].
+        myx = transform.localPosition.x;
+        myz = transform.localPosition.z;
+        myr = transform.localEulerAngles.y;
+        frdx = friend.transform.localPosition.x;
+        frdz = friend.transform.localPosition.z;
+        frdr = friend.transform.localEulerAngles.y;
+        e1x = enemy_1.transform.localPosition.x;
+        e1z = enemy_1.transform.localPosition.z;
+        e1r = enemy_1.transform.localEulerAngles.y;
+        e2x = enemy_2.transform.localPosition.x;
+        e2z = enemy_2.transform.localPosition.z;
+        e2r = enemy_2.transform.localEulerAngles.y;
         sensor.AddObservation(XRegular(myx));
         sensor.AddObservation(ZRegular(myz));
         sensor.AddObservation((AngleRegular(myr))/Mathf.PI);
