@@ -12,7 +12,7 @@ public class ObstacleLines
 		l1.InitLine(new PointF(0, 328), new PointF(100, 328));
 		obstaclelines.Add(l1);
 		LinesClass l2 = new LinesClass();//长条
-		l2.InitLine(new PointF(0, 438), new PointF(100, 438));
+		l2.InitLine(new PointF(0, 348), new PointF(100, 348));
 		obstaclelines.Add(l2);
 		LinesClass l3 = new LinesClass();//长条
 		l3.InitLine(new PointF(150, 0), new PointF(150, 100));
