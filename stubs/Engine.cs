@@ -17,6 +17,11 @@ namespace UnityEngine
             GameObject gameObject = obj as GameObject ?? (obj as Component).gameObject;
             gameObject.destroyed = true;
         }
+
+        public static T[] FindObjectsOfType<T>() where T : Component
+        {
+            return Engine.scene.Where(o => !o.destroyed).SelectMany(o => o.components.OfType<T>()).ToArray();
+        }
     }
 
     public class GameObject : Object
