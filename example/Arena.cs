@@ -55,7 +55,7 @@ public class Arena
         }
 
         // 一颗飞向B1前装甲板的弹丸
-        GameObject shot = Box(arena.root, "Bullet", new Vector3(240, 26, 205), new Vector3(4, 4, 4), true);
+        GameObject shot = Box(arena.root, "Bullet", new Vector3(240, 26, 202), new Vector3(4, 4, 4), true);
         arena.bullet = shot.AddComponent<Bullet>();
         arena.bullet.dir = new Vector3(-1, 0, 0);
         return arena;

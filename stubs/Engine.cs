@@ -1,6 +1,5 @@
 // Stand-in for the engine (UnityEngine): objects, components, the transform hierarchy and the
 // fixed step that the engine runs. Not the engine: only what the arena's scripts and its host call.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -11,16 +10,15 @@ namespace UnityEngine
     {
         public string name;
 
-        // Like the engine, the object goes at the end of the step.
+        // Like the engine, the game object goes at the end of the step.
         public static void Destroy(Object obj)
         {
-            GameObject gameObject = obj as GameObject ?? (obj as Component).gameObject;
-            gameObject.destroyed = true;
+            ((GameObject)obj).destroyed = true;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Component
         {
-            return Engine.scene.Where(o => !o.destroyed).SelectMany(o => o.components.OfType<T>()).ToArray();
+            return Engine.Live().SelectMany(o => o.components.OfType<T>()).ToArray();
         }
     }
 
@@ -182,7 +180,7 @@ namespace UnityEngine
             return Live().SelectMany(o => o.components.OfType<Collider>());
         }
 
-        static IEnumerable<GameObject> Live()
+        internal static IEnumerable<GameObject> Live()
         {
             return scene.Where(o => !o.destroyed);
         }

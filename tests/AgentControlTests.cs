@@ -47,11 +47,7 @@ public class AgentControlTests
     {
         Arena arena = Scene.Fresh();
         Scene.Steps(12);
-        for (int i = 0; i < 4; i++)
-        {
-            arena.rs.robotinfoList[i].itsCurrHp = 200f * (i + 1);
-            arena.rs.robotinfoList[i].itsCurrBullet = 100f * (i + 1);
-        }
+        Scene.DistinctHealthAndRounds(arena);
         int[][] orders = { new[] { 2, 3, 0, 1 }, new[] { 3, 2, 0, 1 } };
         for (int self = 0; self < 2; self++)
         {
@@ -59,15 +55,7 @@ public class AgentControlTests
             agent.EndEpisode();
             float[] obs = Scene.Observe(agent);
             Assert.Equal(37, obs.Length);
-            for (int k = 0; k < 4; k++)
-            {
-                Transform robot = arena.robots[orders[self][k]].transform;
-                Assert.Equal(agent.XRegular(robot.localPosition.x), obs[3 * k], 4);
-                Assert.Equal(agent.ZRegular(robot.localPosition.z), obs[3 * k + 1], 4);
-                Assert.Equal(agent.AngleRegular(robot.localEulerAngles.y) / 3.1415927f, obs[3 * k + 2], 4);
-                Assert.Equal(arena.rs.robotinfoList[orders[self][k]].itsCurrHp / arena.rs.maxHP * 2 - 1, obs[29 + k], 4);
-                Assert.Equal(arena.rs.robotinfoList[orders[self][k]].itsCurrBullet / arena.rs.maxBullet * 2 - 1, obs[33 + k], 4);
-            }
+            Scene.AssertObserved(arena, obs, orders[self], agent.AngleRegular, 29);
             Assert.Equal(12f / arena.rs.MaxEnvironmentSteps * 2 - 1, obs[28], 4);
         }
     }

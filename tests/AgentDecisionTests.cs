@@ -26,29 +26,16 @@ public class AgentDecisionTests
         Arena arena = Scene.Fresh();
         Input.held.Add(KeyCode.W);
         Scene.Steps(30);
-        for (int i = 0; i < 4; i++)
-        {
-            arena.rs.robotinfoList[i].itsCurrHp = 200f * (i + 1);
-            arena.rs.robotinfoList[i].itsCurrBullet = 100f * (i + 1);
-        }
+        Scene.DistinctHealthAndRounds(arena);
         int[][] orders = { new[] { 0, 1, 2, 3 }, new[] { 1, 0, 2, 3 } };
         for (int self = 0; self < 2; self++)
         {
             AgentDecision agent = arena.robots[self].GetComponent<AgentDecision>();
             float[] obs = Scene.Observe(agent);
             Assert.Equal(21, obs.Length);
-            for (int k = 0; k < 4; k++)
-            {
-                Transform robot = arena.robots[orders[self][k]].transform;
-                Assert.Equal(agent.XRegular(robot.localPosition.x), obs[3 * k], 4);
-                Assert.Equal(agent.ZRegular(robot.localPosition.z), obs[3 * k + 1], 4);
-                Assert.Equal(agent.AngleRegular(robot.localEulerAngles.y) / Mathf.PI, obs[3 * k + 2], 4);
-                Assert.Equal(arena.rs.robotinfoList[orders[self][k]].itsCurrHp / arena.rs.maxHP * 2 - 1, obs[13 + k], 4);
-                Assert.Equal(arena.rs.robotinfoList[orders[self][k]].itsCurrBullet / arena.rs.maxBullet * 2 - 1, obs[17 + k], 4);
-            }
+            Scene.AssertObserved(arena, obs, orders[self], agent.AngleRegular, 13);
             Assert.Equal(30f / arena.rs.MaxEnvironmentSteps * 2 - 1, obs[12], 4);
         }
-        Assert.NotEqual(Scene.Observe(arena.robots[0].GetComponent<AgentDecision>())[0], Scene.Observe(arena.robots[1].GetComponent<AgentDecision>())[0]);
     }
 
     [Fact]

@@ -10,13 +10,15 @@ public class PartsTests
     public void PlatesDarkenOnABulletWallOrObstacleAndRelightInTheTeamColourAfterATenthOfASecond()
     {
         Arena arena = Scene.Fresh();
+        Object.Destroy(arena.bullet.gameObject);
+        Scene.Steps(1);
         FrontArmor front = arena.rs.frontArmors[0];
-        int steps = 0;
-        do
+        Vector3 plate = front.transform.position;
+        Fly(arena, plate + new Vector3(12, 0, 0), new Vector3(-1, 0, 0), 1);
+        while (Scene.Material(front.leftLight) != "RobotDie")
         {
             Scene.Steps(1);
         }
-        while (Scene.Material(front.leftLight) != "RobotDie" && ++steps < 100);
         Assert.Equal("RobotDie", Scene.Material(front.rightLight));
         Scene.Steps(4);
         Assert.Equal("RobotDie", Scene.Material(front.leftLight));

@@ -43,6 +43,30 @@ static class Scene
         robot.transform.localEulerAngles = new Vector3(0, heading, 0);
     }
 
+    // Health 200, 400, 600, 800 and rounds 100, 200, 300, 400 for B1, B2, R1, R2.
+    public static void DistinctHealthAndRounds(Arena arena)
+    {
+        for (int i = 0; i < 4; i++)
+        {
+            arena.rs.robotinfoList[i].itsCurrHp = 200f * (i + 1);
+            arena.rs.robotinfoList[i].itsCurrBullet = 100f * (i + 1);
+        }
+    }
+
+    // Position and heading of the robots in the given order, then their health and rounds from hpAt.
+    public static void AssertObserved(Arena arena, float[] obs, int[] order, System.Func<float, float> angleRegular, int hpAt)
+    {
+        for (int k = 0; k < 4; k++)
+        {
+            Transform robot = arena.robots[order[k]].transform;
+            Assert.Equal((robot.localPosition.x - 404) / 404, obs[3 * k], 4);
+            Assert.Equal((robot.localPosition.z - 224) / 224, obs[3 * k + 1], 4);
+            Assert.Equal(angleRegular(robot.localEulerAngles.y) / Mathf.PI, obs[3 * k + 2], 4);
+            Assert.Equal(arena.rs.robotinfoList[order[k]].itsCurrHp / arena.rs.maxHP * 2 - 1, obs[hpAt + k], 4);
+            Assert.Equal(arena.rs.robotinfoList[order[k]].itsCurrBullet / arena.rs.maxBullet * 2 - 1, obs[hpAt + 4 + k], 4);
+        }
+    }
+
     public static string Material(LightStatus bar)
     {
         return bar.rend.sharedMaterial.name;
