@@ -8,7 +8,6 @@ public class Arena
     public GameObject root;
     public RefereceneSystem rs;
     public GameObject[] robots = new GameObject[4]; // B1, B2, R1, R2, in the referee's order
-    public Maze maze;
     public Text text;
     public Bullet bullet;
 
@@ -28,20 +27,17 @@ public class Arena
         Box(arena.root, "Wall", new Vector3(818, 30, 224), new Vector3(20, 60, 488)).AddComponent<Wall>();
         Box(arena.root, "Wall", new Vector3(404, 30, -10), new Vector3(848, 60, 20)).AddComponent<Wall>();
         Box(arena.root, "Wall", new Vector3(404, 30, 458), new Vector3(848, 60, 20)).AddComponent<Wall>();
-        ObstacleLines obslines = new ObstacleLines();
-        obslines.InitObstacleLines();
-        for (int i = 0; i + 1 < obslines.obstaclelines.Count; i += 2)
+        foreach (System.Drawing.RectangleF block in AStar.ObstacleBlocks())
         {
-            System.Drawing.RectangleF block = System.Drawing.RectangleF.Union(Bounds(obslines.obstaclelines[i]), Bounds(obslines.obstaclelines[i + 1]));
             Box(arena.root, "Obstacle", new Vector3(block.X + block.Width / 2, 30, block.Y + block.Height / 2), new Vector3(block.Width, 60, block.Height)).AddComponent<Obstacle>();
         }
 
         GameObject pst = Child(arena.root, "PST", new Vector3(0, 0, 0));
         pst.tag = "PST";
         arena.text = pst.AddComponent<Text>();
-        arena.maze = pst.AddComponent<Maze>();
-        arena.maze.rs = arena.rs;
-        arena.maze._text = arena.text;
+        Maze maze = pst.AddComponent<Maze>();
+        maze.rs = arena.rs;
+        maze._text = arena.text;
 
         arena.rs.agents = new Agent[4];
         arena.rs.frontArmors = new FrontArmor[4];
@@ -59,11 +55,6 @@ public class Arena
         arena.bullet = shot.AddComponent<Bullet>();
         arena.bullet.dir = new Vector3(-1, 0, 0);
         return arena;
-    }
-
-    static System.Drawing.RectangleF Bounds(LinesClass line)
-    {
-        return System.Drawing.RectangleF.FromLTRB(System.Math.Min(line.linestart.X, line.lineend.X), System.Math.Min(line.linestart.Y, line.lineend.Y), System.Math.Max(line.linestart.X, line.lineend.X), System.Math.Max(line.linestart.Y, line.lineend.Y));
     }
 
     static GameObject Child(GameObject parent, string name, Vector3 localPosition)

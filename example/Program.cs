@@ -2,7 +2,6 @@
 // a key held for the whole run; NAME=VALUE is an environment parameter sent as the trainer would.
 using System;
 using System.Globalization;
-using System.Linq;
 using UnityEngine;
 using Unity.MLAgents;
 

@@ -19,28 +19,39 @@ public class AStar
 
     public AStar()
     {
-        ObstacleLines obslines = new ObstacleLines();
-        obslines.InitObstacleLines();
+        List<RectangleF> blocks = ObstacleBlocks();
         for (int x = 0; x < width; x++)
         {
             for (int z = 0; z < height; z++)
             {
                 obstacleMap[x, z] = (x == 0 || z == 0 || x == width - 1 || z == height - 1) ? 1 : 0;
-                // 相邻的两条边线围成一个障碍物
-                for (int i = 0; i + 1 < obslines.obstaclelines.Count; i += 2)
+                foreach (RectangleF block in blocks)
                 {
-                    LinesClass a = obslines.obstaclelines[i];
-                    LinesClass b = obslines.obstaclelines[i + 1];
-                    float[] xs = { a.linestart.X, a.lineend.X, b.linestart.X, b.lineend.X };
-                    float[] zs = { a.linestart.Y, a.lineend.Y, b.linestart.Y, b.lineend.Y };
-                    if (x * cellSize >= xs.Min() - robotHalfWidth && x * cellSize <= xs.Max() + robotHalfWidth &&
-                        z * cellSize >= zs.Min() - robotHalfWidth && z * cellSize <= zs.Max() + robotHalfWidth)
+                    if (x * cellSize >= block.Left - robotHalfWidth && x * cellSize <= block.Right + robotHalfWidth &&
+                        z * cellSize >= block.Top - robotHalfWidth && z * cellSize <= block.Bottom + robotHalfWidth)
                     {
                         obstacleMap[x, z] = 1;
                     }
                 }
             }
         }
+    }
+
+    //ObstacleLines中相邻的两条边线围成一个障碍物, x和z的范围
+    public static List<RectangleF> ObstacleBlocks()
+    {
+        ObstacleLines obslines = new ObstacleLines();
+        obslines.InitObstacleLines();
+        List<RectangleF> blocks = new List<RectangleF>();
+        for (int i = 0; i + 1 < obslines.obstaclelines.Count; i += 2)
+        {
+            LinesClass a = obslines.obstaclelines[i];
+            LinesClass b = obslines.obstaclelines[i + 1];
+            float[] xs = { a.linestart.X, a.lineend.X, b.linestart.X, b.lineend.X };
+            float[] zs = { a.linestart.Y, a.lineend.Y, b.linestart.Y, b.lineend.Y };
+            blocks.Add(RectangleF.FromLTRB(xs.Min(), zs.Min(), xs.Max(), zs.Max()));
+        }
+        return blocks;
     }
 
     //障碍物地图加上队友和两个敌人周围的圆
