@@ -34,12 +34,14 @@ namespace UnityEngine
 
         internal bool Overlaps(Collider other)
         {
-            return min.x < other.max.x && other.min.x < max.x && min.y < other.max.y && other.min.y < max.y && min.z < other.max.z && other.min.z < max.z;
+            Vector3 lo = min, hi = max, otherLo = other.min, otherHi = other.max;
+            return lo.x < otherHi.x && otherLo.x < hi.x && lo.y < otherHi.y && otherLo.y < hi.y && lo.z < otherHi.z && otherLo.z < hi.z;
         }
 
         internal bool Holds(Vector3 p)
         {
-            return p.x > min.x && p.x < max.x && p.y > min.y && p.y < max.y && p.z > min.z && p.z < max.z;
+            Vector3 lo = min, hi = max;
+            return p.x > lo.x && p.x < hi.x && p.y > lo.y && p.y < hi.y && p.z > lo.z && p.z < hi.z;
         }
 
         // Distance along the unit direction at which the ray enters the box, or infinity.
@@ -49,8 +51,9 @@ namespace UnityEngine
             float far = float.PositiveInfinity;
             float[] o = { origin.x, origin.y, origin.z };
             float[] d = { direction.x, direction.y, direction.z };
-            float[] lo = { min.x, min.y, min.z };
-            float[] hi = { max.x, max.y, max.z };
+            Vector3 boxLo = min, boxHi = max;
+            float[] lo = { boxLo.x, boxLo.y, boxLo.z };
+            float[] hi = { boxHi.x, boxHi.y, boxHi.z };
             for (int i = 0; i < 3; i++)
             {
                 if (Math.Abs(d[i]) < 1e-9f)
