@@ -841,7 +841,7 @@ public class AgentControl : Agent
 
         for (int i = 1; i <= 4; ++i)
         {
-            ArmorInfo tempArmorInfo = DamageInfoToArmor(enemy.transform.localPosition, enemyY, i);
+            ArmorInfo tempArmorInfo = DamageInfoToArmor(enemy.transform.position, enemyY, i);
             points.Add(tempArmorInfo);
         }
 

@@ -379,8 +379,8 @@ public class AgentDecision : Agent
 
             Vector3 target1 = new Vector3(real_speed[0], 0, real_speed[1]);
             target1 = transform.TransformDirection(target1);
-            // When all three outputs are below 0.001 the velocity is set to zero, so tiny residual
-            // outputs don't make the robot drift.
+            // When all three outputs are below 0.001 the velocity and the spin are set to zero, so
+            // tiny residual outputs don't make the robot drift.
             if (Math.Abs(real_speed[0]) > 0.001 || Math.Abs(real_speed[1]) > 0.001 || Math.Abs(real_speed[2]) > 0.001)
             {
                 rb.velocity = moveSpeed * target1;
@@ -391,6 +391,7 @@ public class AgentDecision : Agent
             else
             {
                 rb.velocity = new Vector3(0, 0, 0);
+                rb.angularVelocity = new Vector3(0, 0, 0);
                 target1.x = 0f;
                 target1.z = 0f;
                 real_speed[2] = 0f;
@@ -626,7 +627,7 @@ public class AgentDecision : Agent
 
         for (int i = 1; i <= 4; i++)
         {
-            healthTemp = DamageInfoToArmor(target.transform.localPosition, robotYaw, i);//装甲板的坐标
+            healthTemp = DamageInfoToArmor(target.transform.position, robotYaw, i);//装甲板的坐标
             healthList.Add(healthTemp);
         }
 

@@ -91,11 +91,16 @@ public class AgentControlTests
         Scene.Steps(1);
         Scene.Place(arena.robots[2], 700, 224, 270);
         Scene.Place(arena.robots[0], 500, 224, 90);
-        float hp = arena.rs.robotinfoList[0].itsCurrHp;
         AgentControl agent = arena.robots[2].GetComponent<AgentControl>();
-        agent.OnActionReceived(Scene.Actions(0, 0));
-        Assert.Equal(2f * 1 * 1, hp - arena.rs.robotinfoList[0].itsCurrHp, 3); // coef, range band, front plate
-        Assert.Equal(2f, agent.line.startWidth, 3);
+        for (int shot = 0; shot < 2; shot++)
+        {
+            // The second shot is taken in an arena that stands away from the world origin.
+            arena.root.transform.position = new Vector3(shot * 1000, 0, shot * -600);
+            float hp = arena.rs.robotinfoList[0].itsCurrHp;
+            agent.OnActionReceived(Scene.Actions(0, 0));
+            Assert.Equal(2f * 1 * 1, hp - arena.rs.robotinfoList[0].itsCurrHp, 3); // coef, range band, front plate
+            Assert.Equal(2f, agent.line.startWidth, 3);
+        }
     }
 
     static (int, int) Decide(AgentControl agent)

@@ -46,9 +46,11 @@ public class AgentDecisionTests
         AgentDecision agent = arena.robots[0].GetComponent<AgentDecision>();
         Scene.Place(arena.robots[0], 40, 224, 90);
         // enemy x, enemy heading (front, rear or left plate toward the shooter), damage
-        float[,] cases = { { 240, 270, 1f * 1 }, { 490, 90, 0.5f * 3 }, { 740, 0, 0.2f * 2 } };
+        float[,] cases = { { 240, 270, 1f * 1 }, { 490, 90, 0.5f * 3 }, { 740, 0, 0.2f * 2 }, { 240, 270, 1f * 1 } };
         for (int c = 0; c < cases.GetLength(0); c++)
         {
+            // The last shot is taken in an arena that stands away from the world origin.
+            arena.root.transform.position = new Vector3(c == 3 ? 1000 : 0, 0, c == 3 ? -600 : 0);
             Scene.Place(arena.robots[2], cases[c, 0], 224, cases[c, 1]);
             float hp = arena.rs.robotinfoList[2].itsCurrHp;
             agent.OnActionReceived(Scene.Actions(0, 0));
