@@ -190,7 +190,7 @@ public class AgentControl : Agent
             model = kms.KMeansAlgorithm(feasible_points_1, 4);
             for (int i = 0; i < model.CenterPoints.Count; ++i)
             {
-                float min_distance = (float)9999f;
+                float min_distance = 9999f;
                 float temp_distance;
                 int min_dis_idx = 0;
                 for (int j = 0; j < model.Result[i].Count; ++j)
@@ -215,7 +215,7 @@ public class AgentControl : Agent
             model = kms.KMeansAlgorithm(feasible_points_2, 4);
             for (int i = 0; i < model.CenterPoints.Count; ++i)
             {
-                float min_distance = (float)9999f;
+                float min_distance = 9999f;
                 float temp_distance;
                 int min_dis_idx = 0;
                 for (int j = 0; j < model.Result[i].Count; ++j)
@@ -241,13 +241,13 @@ public class AgentControl : Agent
     public float AngleRegular(float angle)
     {
         float outangle = Convert.ToInt32(angle + 1800) % 360 / 57.3f;
-        if (outangle > 3.1415927f)
+        if (outangle > Mathf.PI)
         {
-            outangle -= 2 * 3.1415927f;
+            outangle -= 2 * Mathf.PI;
         }
-        if (outangle < -3.1415927f)
+        if (outangle < -Mathf.PI)
         {
-            outangle += 2 * 3.1415927f;
+            outangle += 2 * Mathf.PI;
         }
         return outangle;
     }
@@ -386,16 +386,16 @@ public class AgentControl : Agent
     {
         sensor.AddObservation(XRegular(myx));
         sensor.AddObservation(ZRegular(myz));
-        sensor.AddObservation(AngleRegular(myr) / 3.1415927f);
+        sensor.AddObservation(AngleRegular(myr) / Mathf.PI);
         sensor.AddObservation(XRegular(frdx));
         sensor.AddObservation(ZRegular(frdz));
-        sensor.AddObservation(AngleRegular(frdr) / 3.1415927f);
+        sensor.AddObservation(AngleRegular(frdr) / Mathf.PI);
         sensor.AddObservation(XRegular(e1x));
         sensor.AddObservation(ZRegular(e1z));
-        sensor.AddObservation(AngleRegular(e1r) / 3.1415927f);
+        sensor.AddObservation(AngleRegular(e1r) / Mathf.PI);
         sensor.AddObservation(XRegular(e2x));
         sensor.AddObservation(ZRegular(e2z));
-        sensor.AddObservation(AngleRegular(e2r) / 3.1415927f);
+        sensor.AddObservation(AngleRegular(e2r) / Mathf.PI);
 
         for (int e = 0; e < selectpoints.GetLength(0); ++e)
         {
@@ -763,7 +763,7 @@ public class AgentControl : Agent
         }
     }
 
-    public AgentControl.ArmorInfo DamageInfoToArmor(Vector3 enemypos, float robotYaw, int armorID)
+    public ArmorInfo DamageInfoToArmor(Vector3 enemypos, float robotYaw, int armorID)
     {
         Vector3 tempposition = enemypos;
         float armortemppos = 0f;
