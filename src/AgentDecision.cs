@@ -349,33 +349,29 @@ public class AgentDecision : Agent
             //旋转
 
             // 当前的角度
-            Vector3 vectorr;
+            Vector3 toEnemy;
             // Both headings are brought to 0..359° so GetTurnAngle can wrap their difference.
             float angle1 = AngleTrans(transform.localEulerAngles.y);
 
             if (head == 0) // 计算目标角度
             {
-                vectorr = enemy_1.transform.localPosition - transform.localPosition;
+                toEnemy = enemy_1.transform.localPosition - transform.localPosition;
             }
             else
             {
-                vectorr = enemy_2.transform.localPosition - transform.localPosition;
+                toEnemy = enemy_2.transform.localPosition - transform.localPosition;
             }
             // Atan2(x, z) measures from +z toward +x, matching Unity's yaw, so a target straight
             // along +x gives 90°.
-            float angle2 = AngleTrans(Mathf.Atan2(vectorr.x, vectorr.z) * 57.3f);
+            float angle2 = AngleTrans(Mathf.Atan2(toEnemy.x, toEnemy.z) * 57.3f);
 
             
             float turnangle = GetTurnAngle(angle1, angle2);
 
             //动力模型控制移动
-            float x = moveX;
-            float y = moveZ;
-            float w = turnangle;
-            
             // The model turns the commanded move and turn into actual speeds, so the applied
             // motion follows the friction and gain values set in ConfigureAgent.
-            real_speed = B1_friction.control(x, y, w);
+            real_speed = B1_friction.control(moveX, moveZ, turnangle);
 
             Vector3 target1 = new Vector3(real_speed[0], 0, real_speed[1]);
             target1 = transform.TransformDirection(target1);
