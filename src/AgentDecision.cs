@@ -488,21 +488,16 @@ public class AgentDecision : Agent
         B1_friction.roll_udd = 0.8f * Friction_coeff;
         B1_friction.slide_udd = 1 * Friction_coeff;
 
-        var Kp = m_ResetParams.GetWithDefault("KP", 8f);
-        B1_friction.KP = Kp; // 比例系数
-        var Ki = m_ResetParams.GetWithDefault("KI", 0f);
-        B1_friction.KI = Ki; // 积分系数
-        var Kd = m_ResetParams.GetWithDefault("KD", 2f); 
-        B1_friction.KD = Kd; // 微分系数
+        B1_friction.KP = m_ResetParams.GetWithDefault("KP", 8f); // 比例系数
+        B1_friction.KI = m_ResetParams.GetWithDefault("KI", 0f); // 积分系数
+        B1_friction.KD = m_ResetParams.GetWithDefault("KD", 2f); // 微分系数
 
-        var VK1 = m_ResetParams.GetWithDefault("VK1", 0.375f);
-        B1_friction.VK1 = VK1; //速度阈值
+        B1_friction.VK1 = m_ResetParams.GetWithDefault("VK1", 0.375f); //速度阈值
 
         var Mass = m_ResetParams.GetWithDefault("M", 3.4f);
         B1_friction.M = Mass; // 机器人质量
 
-        var Wheel_I = m_ResetParams.GetWithDefault("Wheel_I", 0.0125f);
-        B1_friction.wheel_I = Wheel_I; // 轮子转动惯量
+        B1_friction.wheel_I = m_ResetParams.GetWithDefault("Wheel_I", 0.0125f); // 轮子转动惯量
 
         level = m_ResetParams.GetWithDefault("level", 0f);
         var Obs_mat = m_ResetParams.GetWithDefault("Obs_mat", 0f);
